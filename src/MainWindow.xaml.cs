@@ -233,7 +233,7 @@ namespace Test_Case_Marker
                     }
 
                     // The order below matters. Sort reads ItemsSource, so ItemsSource must be set
-                    // first, and Cast_Obj must run before Show so that closing the new window can
+                    // first, and Set_Main_Window must run before Show so that closing the new window can
                     // reveal this one again.
                     Show_Test_Cases window = new Show_Test_Cases(); //create the test case window
 
@@ -243,7 +243,7 @@ namespace Test_Case_Marker
                     // with the same connection and selections.
                     this.Hide(); //hide this window
 
-                    window.Cast_Obj(this); //pass the window
+                    window.Set_Main_Window(this); //pass the window
 
                     // Sorts on the Test_Case property "ID", meaning test case ID and not test
                     // point ID. One case with several configurations gives adjacent rows.

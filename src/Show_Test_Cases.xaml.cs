@@ -15,7 +15,7 @@ namespace Test_Case_Marker
     public partial class Show_Test_Cases : Window
     {
         /// <summary>
-        /// Must be set through Cast_Obj before this window closes. Both Main_Click and
+        /// Must be set through Set_Main_Window before this window closes. Both Main_Click and
         /// Window_Closed call Show on it.
         /// </summary>
         MainWindow main_wind = null;
@@ -26,7 +26,7 @@ namespace Test_Case_Marker
             main_wind = null;
         }
 
-        public void Cast_Obj(MainWindow wind)
+        public void Set_Main_Window(MainWindow wind)
         {
             main_wind = wind;
         }
