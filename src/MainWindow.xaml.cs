@@ -141,8 +141,7 @@ namespace Test_Case_Marker
             // For "Plan A <ID: 228 >", the start is 7 + 5 = 12 and the end is 15, so the text is
             // "228". LastIndexOf lets a title that itself contains "<ID: " still parse. A missing
             // marker or non-numeric text throws.
-            int ID = Convert.ToInt32(name.Substring(name.LastIndexOf("<ID: ") + 5, name.LastIndexOf(" >") - (name.LastIndexOf("<ID: ")+5)));
-            return ID;
+            return Convert.ToInt32(name.Substring(name.LastIndexOf("<ID: ") + 5, name.LastIndexOf(" >") - (name.LastIndexOf("<ID: ")+5)));
         }
 
         //Method that uses the user defined test plan ID to retreieve all test suites by accessing the test plan object
