@@ -188,10 +188,10 @@ namespace Test_Case_Marker
                     {
                         // Only static suites hold child suites. Dynamic and requirement suites are
                         // added as leaves.
-                        IStaticTestSuite suites = entry as IStaticTestSuite;
-                        if ((suites != null) && (suites.SubSuites.Count > 0))
+                        IStaticTestSuite static_suite = entry as IStaticTestSuite;
+                        if ((static_suite != null) && (static_suite.SubSuites.Count > 0))
                         {
-                            GetSuiteEntries(suites.SubSuites, item); //revursvive method that passs the children(test suite collectiond) object and the child node of the treeview
+                            GetSuiteEntries(static_suite.SubSuites, item); //revursvive method that passs the children(test suite collectiond) object and the child node of the treeview
                                                                      //that way you can continue to add nodes for the next set of children and their children
                         }
                     }
