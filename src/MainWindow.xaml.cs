@@ -192,7 +192,7 @@ namespace Test_Case_Marker
                         if ((static_suite != null) && (static_suite.SubSuites.Count > 0))
                         {
                             GetSuiteEntries(static_suite.SubSuites, item); //revursvive method that passs the children(test suite collectiond) object and the child node of the treeview
-                                                                     //that way you can continue to add nodes for the next set of children and their children
+                                                                            //that way you can continue to add nodes for the next set of children and their children
                         }
                     }
                     // The node is attached after its children are built, so the whole subtree
@@ -232,8 +232,8 @@ namespace Test_Case_Marker
                     }
 
                     // The order below matters. Sort reads ItemsSource, so ItemsSource must be set
-                    // first, and Set_Main_Window must run before Show so that closing the new window can
-                    // reveal this one again.
+                    // first, and Set_Main_Window must run before Show so that closing the new
+                    // window can reveal this one again.
                     Show_Test_Cases window = new Show_Test_Cases(); //create the test case window
 
                     window.TC_DataGrid.ItemsSource = temp; //set the source for the windows datagrid as the temp list
